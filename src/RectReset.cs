@@ -1,0 +1,23 @@
+using UnityEngine;
+
+//Keeps the rect at the origin and at full screen size
+public class RectReset : MonoBehaviour
+{
+    // Use this for initialization
+    void Start()
+    {
+		// Re-applied every frame so the rect follows screen resizes.
+		RectTransform rt = this.gameObject.GetComponent<RectTransform>();
+		rt.transform.localPosition = new Vector3(0, 0, 0);
+		rt.sizeDelta = new Vector2(Screen.width, Screen.height);
+    }
+    
+    // Update is called once per frame
+    void Update()
+    {
+		RectTransform rt = this.gameObject.GetComponent<RectTransform>();
+		rt.transform.localPosition = new Vector3(0, 0, 0);
+		rt.sizeDelta = new Vector2(Screen.width, Screen.height);
+    }
+
+}
