@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -12,6 +13,12 @@ public class DeviceSelector : MonoBehaviour {
 	public ProcessManager processManager;
 	// Use this for initialization
 	void Start () {
+		List<string> names = new List<string>();
+		foreach (WebCamDevice device in WebCamTexture.devices) {
+			names.Add(device.name);
+		}
+		GetComponent<Dropdown>().ClearOptions();
+		GetComponent<Dropdown>().AddOptions(names);
 	}
 	
 	// Update is called once per frame
@@ -22,5 +29,9 @@ public class DeviceSelector : MonoBehaviour {
 	/// Called by the UI when the user confirms the choice.
 	/// </summary>
 	public void next() {
+		Dropdown dropdown = GetComponent<Dropdown>();
+		processManager.webcamSelected(dropdown.options[dropdown.value].text);
+		processManager.stateComplete(ConfigState.GET_WEBCAM);
+		gameObject.SetActive(false);
 	}
 }
