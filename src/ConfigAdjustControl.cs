@@ -201,8 +201,13 @@ public class ConfigAdjustControl : MonoBehaviour {
 
 
 	public void lockError(params ConfigAttribute[] attributes) {
+		// Only the attributes that are locked are named.
+		attributes = System.Array.FindAll(attributes, modificationMonitor.getLocked);
 		if (attributes.Length == 0) {
 		} else if (attributes.Length == 1) {
+			StartCoroutine(processManager.showError(attributes[0] + " is locked!", 3));
+		} else {
+			StartCoroutine(processManager.showError(string.Join(", ", attributes) + " are locked!", 3));
 		}
 	}
 	
@@ -330,7 +335,7 @@ public class ConfigAdjustControl : MonoBehaviour {
             if (!modificationMonitor.getLocked(attribute)) {
                 modificationMonitor.modifyAttribute(attribute, amount);
             } else {
-				configAdjustControl.lockError(ConfigAttribute.RX, ConfigAttribute.RY, ConfigAttribute.RZ);
+				configAdjustControl.lockError(attribute);
             }
         }
     }

@@ -409,7 +409,7 @@ public class ProcessManager : MonoBehaviour
 		GUIUtility.systemCopyBuffer = configDisplay.text;
 	}
 
-	private IEnumerator showError (string message, float delay)
+	public IEnumerator showError (string message, float delay)
 	{
 		errorText.text = message;
 		errorText.enabled = true;
