@@ -147,10 +147,12 @@ public static class Commands
 		} else if (a[1] == "device") {
 			Console.WriteLine("device " + a[2] + ": " + Values(Device(a[2])));
 		} else {
-			GameObject go = Find(a[1]);
-			Console.WriteLine(a[1] + (go.activeInHierarchy ? " active" : " inactive"));
-			foreach (Component c in go.GetComponents<Component>()) {
-				Console.WriteLine("  " + c.GetType().Name + ": " + Values(c));
+			Find(a[1]);
+			foreach (GameObject go in GameObject.all.FindAll(g => g.transform.EndsWith(a[1]))) {
+				Console.WriteLine(a[1] + (go.activeInHierarchy ? " active" : " inactive"));
+				foreach (Component c in go.GetComponents<Component>()) {
+					Console.WriteLine("  " + c.GetType().Name + ": " + Values(c));
+				}
 			}
 		}
 	}

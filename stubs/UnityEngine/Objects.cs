@@ -16,6 +16,7 @@ namespace UnityEngine
 		{
 			Dictionary<Object, Object> copies = new Dictionary<Object, Object>();
 			GameObject copy = ((GameObject)(Object)original).Copy(null, copies);
+			copy.name += "(Clone)";
 			foreach (Object o in copies.Values) {
 				for (Type type = o.GetType(); type != typeof(Object); type = type.BaseType) {
 					foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)) {
