@@ -1,4 +1,9 @@
+using System;
+using System.Diagnostics;
+using System.IO;
 using System.Linq;
+using System.Net.Sockets;
+using System.Threading;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -71,6 +76,37 @@ public class AroundTests
 		Assert.Equal(0.762f, rect.width, 3);
 		Assert.Equal(0.119f, rect.x, 3);
 		Assert.Equal((0f, 1f), (rect.y, rect.height));
+	}
+
+	[Fact]
+	public void TheUpdateButtonShowsOnlyForAnotherBuild()
+	{
+		string root = Directory.GetCurrentDirectory();
+		while (!Directory.Exists(Path.Combine(root, "stubs"))) {
+			root = Path.GetDirectoryName(root);
+		}
+		foreach ((string build, bool shown) in new[] { ("7", false), (null, false), ("8", true) }) {
+			Process server = build == null ? null : Process.Start("python3", $"{root}/stubs/update_server.py {build} {Port}");
+			for (int i = 0; server != null && !Listening() && i < 100; i++) {
+				Thread.Sleep(50);
+			}
+			Start();
+			Application.productName = "Calibration Tool 7";
+			TextWriter error = Console.Error;
+			StringWriter log = new StringWriter();
+			Console.SetError(log);
+			for (int i = 0; i < 1000 && !log.ToString().Contains("ecent version"); i++) {
+				Engine.Frame();
+				Thread.Sleep(10);
+			}
+			Console.SetError(error);
+			server?.Kill();
+			server?.WaitForExit();
+			Assert.Equal("(Beta) Build 7", Get<Text>("VersionLabel").text);
+			Assert.Equal(shown, Commands.Find("UpdateButton").activeSelf);
+			Assert.Contains(build == null ? "Failed to load most recent version" : $"Most Recent version: '{build}'", log.ToString());
+		}
+		Assert.Equal("OpenURL http://norrifen.com/mixedrealityconfigurator?referrer=mrtool", Output(() => Run("click UpdateButton")).Trim());
 	}
 
 	[Fact]
@@ -148,5 +184,15 @@ public class AroundTests
 		Material body = Get<Renderer>("Controller (left)/Model/body").material;
 		Assert.Equal("Sprites/Default", body.shader.name);
 		Assert.Equal(0.3f + Mathf.Sin(Time.time * 2) / 4, body.color.a, 4);
+	}
+
+	private static bool Listening()
+	{
+		try {
+			new TcpClient("127.0.0.1", Port).Dispose();
+			return true;
+		} catch (SocketException) {
+			return false;
+		}
 	}
 }
