@@ -185,7 +185,6 @@ namespace UnityEngine
 
 		public bool isDone => request.IsCompleted;
 		public string error => !request.IsCompleted || request.IsCompletedSuccessfully ? null : request.Exception?.InnerException.Message ?? "request cancelled";
-		public string text => request.IsCompletedSuccessfully ? request.Result : "";
-		public string data => text;
+		public string data => request.IsCompletedSuccessfully ? request.Result : "";
 	}
 }

@@ -34,7 +34,7 @@ namespace UnityEngine
 		public override string ToString() => $"{name} ({GetType().Name})";
 	}
 
-	public enum PrimitiveType { Sphere, Capsule, Cylinder, Cube, Plane, Quad }
+	public enum PrimitiveType { Sphere }
 
 	public sealed class GameObject : Object
 	{

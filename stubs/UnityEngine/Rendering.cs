@@ -5,7 +5,7 @@ using System.Linq;
 
 namespace UnityEngine
 {
-	public enum CameraClearFlags { Skybox = 1, SolidColor = 2, Depth = 3, Nothing = 4 }
+	public enum CameraClearFlags { Skybox = 1, Nothing = 4 }
 
 	public class Camera : Behaviour
 	{
@@ -124,5 +124,5 @@ namespace UnityEngine
 
 namespace UnityEngine.Rendering
 {
-	public enum BlendMode { Zero = 0, One = 1, OneMinusSrcAlpha = 10 }
+	public enum BlendMode { One = 1, OneMinusSrcAlpha = 10 }
 }
