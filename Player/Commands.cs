@@ -147,8 +147,11 @@ public static class Commands
 		} else if (a[1] == "device") {
 			Console.WriteLine("device " + a[2] + ": " + Values(Device(a[2])));
 		} else {
-			Find(a[1]);
-			foreach (GameObject go in GameObject.all.FindAll(g => g.transform.EndsWith(a[1]))) {
+			List<GameObject> found = GameObject.all.FindAll(g => g.transform.EndsWith(a[1]));
+			if (found.Count == 0) {
+				throw new ArgumentException("no object " + a[1]);
+			}
+			foreach (GameObject go in found) {
 				Console.WriteLine(a[1] + (go.activeInHierarchy ? " active" : " inactive"));
 				foreach (Component c in go.GetComponents<Component>()) {
 					Console.WriteLine("  " + c.GetType().Name + ": " + Values(c));

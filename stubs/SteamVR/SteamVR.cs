@@ -129,8 +129,11 @@ public class SteamVR_ControllerManager : MonoBehaviour
 
 	private void Update()
 	{
+		if (left.activeSelf) {
+			return;
+		}
 		List<int> found = new List<int>();
-		for (int i = 1; i < SteamVR.devices.Length && !left.activeSelf; i++) {
+		for (int i = 1; i < SteamVR.devices.Length; i++) {
 			if (SteamVR.devices[i].connected) {
 				found.Add(i);
 			}
