@@ -109,9 +109,9 @@ public class ConfigAdjustControl : MonoBehaviour {
 		// Turns the motion into the starting controller's local axes, so forward means the way the
 		// controller pointed.
 		Vector3 difference = Quaternion.Inverse(startingRotation) * (newVector - startingPosition);
-		// Cos(atan2(y, z)) times the length equals |z| in size, but it has the sign of cos, not of
-		// z.
-		return Mathf.Cos(Mathf.Atan2(difference.y, difference.z)) * difference.magnitude;
+		// Cos(atan2(y, z)) times the length in the y-z plane is the forward part z; sideways motion
+		// is left out.
+		return Mathf.Cos(Mathf.Atan2(difference.y, difference.z)) * new Vector2(difference.y, difference.z).magnitude;
 	}
 
 	private Vector3 rotationStartingControllerEuler;

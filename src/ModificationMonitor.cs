@@ -29,9 +29,10 @@ public class ModificationMonitor : MonoBehaviour
 			
 			// Locked values are reapplied each frame so changes from other scripts are undone.
 			if (lockedAttributes [attr]) {
-				// setAttribute refuses locked attributes, so this restore has no effect on the
-				// camera.
+				// setAttribute refuses locked attributes, so the lock is lifted for the restore.
+				lockedAttributes [attr] = false;
 				setAttribute (attr, lastAttributeValue [attr]);
+				lockedAttributes [attr] = true;
 			} else {
 				lastAttributeValue [attr] = val;
 			}

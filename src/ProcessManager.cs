@@ -142,8 +142,9 @@ public class ProcessManager : MonoBehaviour
 				controllerSelect.SetActive (true);
 			}
             
-			// Manual mode needs both chosen devices to have a real index before continuing.
-			if (trackedDeviceOne.index != SteamVR_TrackedObject.EIndex.None && trackedDeviceTwo.index != SteamVR_TrackedObject.EIndex.None) {
+			// Manual mode needs both controllers and both chosen devices to have a real index before
+			// continuing.
+			if (leftController != null && rightController != null && trackedDeviceOne.index != SteamVR_TrackedObject.EIndex.None && trackedDeviceTwo.index != SteamVR_TrackedObject.EIndex.None) {
 				leftController.index = trackedDeviceOne.index;
 				rightController.index = trackedDeviceTwo.index;
 				

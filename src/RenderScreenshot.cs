@@ -5,6 +5,7 @@ public class RenderScreenshot : MonoBehaviour
 {
 	public Renderer target;
 	float nextUpdate;
+	Texture2D texture;
 
 	void Start()
 	{
@@ -14,10 +15,12 @@ public class RenderScreenshot : MonoBehaviour
 	public void OnPostRender()
 	{
 		Debug.Log("here");
-		// Copies the frame at most every 0.1 s; each copy allocates a new 1920x1080 texture.
+		// Copies the frame at most every 0.1 s; each copy allocates a new screen-sized texture and
+		// frees the last one.
 		if (Time.time > nextUpdate) {
-			Texture2D texture = new Texture2D(1920, 1080);
-			texture.ReadPixels(new Rect(0, 0, 1920, 1080), 0, 0);
+			Destroy(texture);
+			texture = new Texture2D(Screen.width, Screen.height);
+			texture.ReadPixels(new Rect(0, 0, Screen.width, Screen.height), 0, 0);
 			texture.Apply();
 			target.material.mainTexture = texture;
 			nextUpdate = Time.time + .1f;

@@ -177,8 +177,9 @@ public class AroundTests
 		Assert.IsType<Texture2D>(first);
 		Run("frames 5");
 		Assert.Same(first, quad.mainTexture);
-		Run("frames 2");
+		Run("screen 1280 720", "frames 2");
 		Assert.NotSame(first, quad.mainTexture);
+		Assert.Equal(1280, quad.mainTexture.width);
 
 		Run("connect 1 Ctrl A", "connect 2 Ctrl B", "frames 30");
 		Material body = Get<Renderer>("Controller (left)/Model/body").material;

@@ -121,11 +121,14 @@ public class FlowTests
 		ProcessManager manager = ToAdjust();
 		Transform camera = manager.monitorCamera.transform;
 
+		Run("press 1 menu", "frames 1", "pose 1 1.5 1 1.101 0 0 0", "frames 1", "release 1 menu", "frames 1");
+		Assert.Equal(60f, manager.monitorCamera.fieldOfView, 3);
+
 		Run("press 1 trigger", "frames 1", "pose 1 1 1 1.1 0 10 0", "frames 1", "release 1 trigger", "frames 1");
 		Assert.Equal(352f, camera.eulerAngles.y, 2);
 
 		Run("press 1 menu", "frames 1", "pose 1 1 1 1.2 0 10 0", "frames 1");
-		Assert.Equal(68f, manager.monitorCamera.fieldOfView, 3);
+		Assert.Equal(67.641f, manager.monitorCamera.fieldOfView, 3);
 		Run("pose 1 1 1 3 0 10 0", "frames 1", "release 1 menu", "frames 1");
 		Assert.Equal(179f, manager.monitorCamera.fieldOfView);
 
@@ -148,6 +151,9 @@ public class FlowTests
 		Assert.Equal(0f, manager.monitorCamera.transform.eulerAngles.y);
 		Assert.Equal("RY is locked!", manager.errorText.text);
 		Assert.True(manager.errorText.enabled);
+
+		Run("press 1 grip", "frames 1", "click Modifications/X/LockButton", "pose 1 1.5 1 2 0 40 0", "frames 2");
+		Assert.Equal(0f, manager.monitorCamera.transform.localPosition.x, 4);
 	}
 
 	[Fact]

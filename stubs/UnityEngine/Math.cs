@@ -25,6 +25,8 @@ namespace UnityEngine
 
 		public Vector2(float x, float y) { this.x = x; this.y = y; }
 
+		public float magnitude => Mathf.Sqrt(x * x + y * y);
+
 		public static Vector2 operator *(Vector2 v, float f) => new Vector2(v.x * f, v.y * f);
 		public override string ToString() => $"({x:F2}, {y:F2})";
 	}

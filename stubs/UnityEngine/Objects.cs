@@ -11,6 +11,9 @@ namespace UnityEngine
 	{
 		public virtual string name { get; set; }
 
+		/// <summary>Only textures are destroyed, and here they hold no native memory, so nothing is left to free.</summary>
+		public static void Destroy(Object obj) { }
+
 		/// <summary>Copies a whole hierarchy; references that pointed inside it point to the copies.</summary>
 		public static T Instantiate<T>(T original) where T : Object
 		{
