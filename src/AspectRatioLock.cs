@@ -10,44 +10,44 @@ public class AspectRatioLock : MonoBehaviour {
 	public Rect scaleRect;
 
 	void Update() {
-		float Standard = (float)Screen.width / (float)Screen.height;
+		float windowAspect = (float)Screen.width / Screen.height;
 
 		// The viewport is only recomputed when the window's aspect changes.
-		if (Standard == lastAspect)
+		if (windowAspect == lastAspect)
         {
 			return;
 		}
 
-		lastAspect = Standard;
-		float ConfigureRatio = RatioWidth / RatioHeight;
+		lastAspect = windowAspect;
+		float targetAspect = RatioWidth / RatioHeight;
 		// Window aspect divided by target aspect: below 1 the window is too tall, so letterbox;
 		// otherwise pillarbox.
-		float CalculateAspect = Standard / ConfigureRatio;
+		float scaleHeight = windowAspect / targetAspect;
 
-		Camera Cameracomponent = GetComponent<Camera>();
+		Camera cameraComponent = GetComponent<Camera>();
 
-		if (CalculateAspect < 1) {
-			Rect MainRect = Cameracomponent.rect;
-			MainRect.width = 1;
-			MainRect.height = CalculateAspect;
-			MainRect.x = 0;
+		if (scaleHeight < 1) {
+			Rect viewportRect = cameraComponent.rect;
+			viewportRect.width = 1;
+			viewportRect.height = scaleHeight;
+			viewportRect.x = 0;
 			// Example: 16:9 content in a 4:3 window gives 0.75, height 0.75, top and bottom bars
 			// of 0.125 each.
-			MainRect.y = (1 - CalculateAspect) / 2;
-			Cameracomponent.rect = MainRect;
+			viewportRect.y = (1 - scaleHeight) / 2;
+			cameraComponent.rect = viewportRect;
 
-			scaleRect = MainRect;
+			scaleRect = viewportRect;
 		} else {
-			float newWidth = 1f / CalculateAspect;
+			float newWidth = 1f / scaleHeight;
 
-			Rect MainRect = Cameracomponent.rect;
-			MainRect.width = newWidth;
-			MainRect.height = 1f;
-			MainRect.x = (1f - newWidth) / 2f;
-			MainRect.y = 0;
-			Cameracomponent.rect = MainRect;
+			Rect viewportRect = cameraComponent.rect;
+			viewportRect.width = newWidth;
+			viewportRect.height = 1f;
+			viewportRect.x = (1f - newWidth) / 2f;
+			viewportRect.y = 0;
+			cameraComponent.rect = viewportRect;
 
-			scaleRect = MainRect;
+			scaleRect = viewportRect;
 		}
 	}
 }
