@@ -145,19 +145,9 @@ public class ConfigAdjustControl : MonoBehaviour {
 		}
 
 		if (isRotating) {
-			float forwardBackwardsMovement = processManager.HandController.transform.eulerAngles.z - rotationStartingControllerEuler.z;
-			if (forwardBackwardsMovement > 180) {
-				forwardBackwardsMovement -= 360;
-			}
-			if (forwardBackwardsMovement < -180) {
-				forwardBackwardsMovement += 360;
-			}
-
-
-			forwardBackwardsMovement = getAngleChangeOnAxis(processManager.HandController.transform.eulerAngles.z, rotationStartingControllerEuler.z);
-			float x = forwardBackwardsMovement = getAngleChangeOnAxis(processManager.HandController.transform.eulerAngles.x, rotationStartingControllerEuler.x);
-			float y = forwardBackwardsMovement = getAngleChangeOnAxis(processManager.HandController.transform.eulerAngles.y, rotationStartingControllerEuler.y);
-			float z = forwardBackwardsMovement = getAngleChangeOnAxis(processManager.HandController.transform.eulerAngles.z, rotationStartingControllerEuler.z);
+			float x = getAngleChangeOnAxis(processManager.HandController.transform.eulerAngles.x, rotationStartingControllerEuler.x);
+			float y = getAngleChangeOnAxis(processManager.HandController.transform.eulerAngles.y, rotationStartingControllerEuler.y);
+			float z = getAngleChangeOnAxis(processManager.HandController.transform.eulerAngles.z, rotationStartingControllerEuler.z);
 
 			processManager.monitorCamera.transform.eulerAngles = new Vector3(
 				rotationStartingCameraEuler.x + x,
