@@ -60,32 +60,32 @@ public class ManualModificationController : MonoBehaviour
 	//Increase the current parameter, by more with shift and by less with alt
 	public void valueIncremented()
 	{
-		float temp = monitor.getAttribute(configAttribute);
+		float newValue = monitor.getAttribute(configAttribute);
 		// Shift steps by 0.1, Alt by 0.001, otherwise 0.01; Shift wins when both are held.
 		if (Input.GetKey(KeyCode.LeftShift) || Input.GetKey(KeyCode.RightShift)) {
-			temp += 0.1f;
+			newValue += 0.1f;
 		} else if (Input.GetKey(KeyCode.LeftAlt) || Input.GetKey(KeyCode.RightAlt)) {
-			temp += 0.001f;
+			newValue += 0.001f;
 		} else {
-			temp += 0.01f;
+			newValue += 0.01f;
 		}
 		// While the attribute is locked the monitor ignores this write, so the button does
 		// nothing.
-		monitor.setAttribute(configAttribute, temp);
+		monitor.setAttribute(configAttribute, newValue);
 	}
 
 	//Decrease the current parameter, by more with shift and by less with alt
 	public void valueDecremented()
 	{
-		float temp = monitor.getAttribute(configAttribute);
+		float newValue = monitor.getAttribute(configAttribute);
 		if (Input.GetKey(KeyCode.LeftShift) || Input.GetKey(KeyCode.RightShift)) {
-			temp -= 0.1f;
+			newValue -= 0.1f;
 		} else if (Input.GetKey(KeyCode.LeftAlt) || Input.GetKey(KeyCode.RightAlt)) {
-			temp -= 0.001f;
+			newValue -= 0.001f;
 		} else {
-			temp -= 0.01f;
+			newValue -= 0.01f;
 		}
-		monitor.setAttribute(configAttribute, temp);
+		monitor.setAttribute(configAttribute, newValue);
 	}
 
 	//Set the current parameter from the typed value
