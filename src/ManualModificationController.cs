@@ -91,13 +91,10 @@ public class ManualModificationController : MonoBehaviour
 	//Set the current parameter from the typed value
 	public void valueChanged()
 	{
-		string newInput = inputField.text;
-		
 		try {
 			// Partial entries such as "-" or "" throw here and are only logged, leaving the camera
 			// value unchanged.
-			float val = (float)double.Parse(newInput);
-			monitor.setAttribute(configAttribute, val);
+			monitor.setAttribute(configAttribute, (float)double.Parse(inputField.text));
 		} catch (Exception e) {
 			Debug.Log(e);
 		}

@@ -25,8 +25,6 @@ public class ModificationMonitor : MonoBehaviour
 	private void Update ()
 	{
 		foreach (ConfigAttribute attr in Enum.GetValues(typeof(ConfigAttribute))) {
-			float val = getAttribute (attr);
-			
 			// Locked values are reapplied each frame so changes from other scripts are undone.
 			if (lockedAttributes [attr]) {
 				// setAttribute refuses locked attributes, so the lock is lifted for the restore.
@@ -34,7 +32,7 @@ public class ModificationMonitor : MonoBehaviour
 				setAttribute (attr, lastAttributeValue [attr]);
 				lockedAttributes [attr] = true;
 			} else {
-				lastAttributeValue [attr] = val;
+				lastAttributeValue [attr] = getAttribute (attr);
 			}
 			
 		}
