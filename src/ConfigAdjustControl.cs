@@ -4,7 +4,7 @@ using UnityEngine;
 //This class handles all the input during the ADJUST_CONFIG state.
 public class ConfigAdjustControl : MonoBehaviour {
 
-	private static readonly Vector3 CENTER = new Vector3(0, 0, 0);	//No clue why this was needed.
+	private static readonly Vector3 CENTER = Vector3.zero;	//No clue why this was needed.
 
 	public ProcessManager processManager;
 	public ModificationMonitor modificationMonitor;

@@ -22,7 +22,7 @@ public class PlacementControl : MonoBehaviour
 		// Re-parents itself to the hand controller once known, and follows it if the hand changes.
 		if (processManager.HandController != null && processManager.HandController.gameObject != transform.parent.gameObject) {
 			transform.parent = processManager.HandController.transform;
-			transform.localPosition = new Vector3 (0, 0, 0);
+			transform.localPosition = Vector3.zero;
 		}
 		if (colliding) {
 			SteamVR_Controller.Device device = getDevice ();

@@ -8,7 +8,7 @@ public class RectReset : MonoBehaviour
     {
 		// Re-applied every frame so the rect follows screen resizes.
 		RectTransform rt = this.gameObject.GetComponent<RectTransform>();
-		rt.transform.localPosition = new Vector3(0, 0, 0);
+		rt.transform.localPosition = Vector3.zero;
 		rt.sizeDelta = new Vector2(Screen.width, Screen.height);
     }
     
@@ -16,7 +16,7 @@ public class RectReset : MonoBehaviour
     void Update()
     {
 		RectTransform rt = this.gameObject.GetComponent<RectTransform>();
-		rt.transform.localPosition = new Vector3(0, 0, 0);
+		rt.transform.localPosition = Vector3.zero;
 		rt.sizeDelta = new Vector2(Screen.width, Screen.height);
     }
 
