@@ -9,7 +9,7 @@ using UnityEngine.UI;
 using Xunit;
 using static Host;
 
-/// <summary>Jobs 11 to 20: what goes on around the flow.</summary>
+/// <summary>What goes on around the flow.</summary>
 public class AroundTests
 {
 	[Fact]

@@ -4,7 +4,7 @@ using UnityEngine.UI;
 using Xunit;
 using static Host;
 
-/// <summary>Jobs 1 to 10: the calibration flow from the webcam to the config text.</summary>
+/// <summary>The calibration flow from the webcam to the config text.</summary>
 public class FlowTests
 {
 	[Fact]
